@@ -215,6 +215,18 @@ namespace Kvaser.Kvadblib
                 i = (int)f;
             return status;
         }
+        public static Status RetrieveSignalValuePhys(SignalHnd sh, out double f, byte[] data)
+        {
+            return (Status)kvadblibC.NativeMethods.kvaDbRetrieveSignalValuePhys(sh.handle, out f, data, data.Length);
+        }
+        public static Status RetrieveSignalValueRaw(SignalHnd sh, out ulong f, byte[] data)
+        {
+            return (Status)kvadblibC.NativeMethods.kvaDbRetrieveSignalValueRaw(sh.handle, out f, data, data.Length);
+        }
+        public static Status StoreSignalValueRaw(SignalHnd sh, byte[] can_data, ulong value)
+        {
+            return (Status)kvadblibC.NativeMethods.kvaDbStoreSignalValueRaw(sh.handle, can_data, can_data.Length, value);
+        }
         /// <summary>
         /// The dlc argument is ignored. A negative value is sign-extended to ulong, so -1 is stored
         /// as 0xFFFFFFFFFFFFFFFF before the signal's bit length applies.
