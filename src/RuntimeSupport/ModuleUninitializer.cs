@@ -29,11 +29,11 @@ namespace RuntimeSupport
         [SecuritySafeCritical]
         private ModuleUninitializer()
         {
-            EventHandler o = new EventHandler(this.SingletonDomainUnload);
-            AppDomain.CurrentDomain.DomainUnload += o;
+            EventHandler unloadHandler = new EventHandler(this.SingletonDomainUnload);
+            AppDomain.CurrentDomain.DomainUnload += unloadHandler;
             // The same delegate is on both events, so handlers can run once per event when both
             // are raised.
-            AppDomain.CurrentDomain.ProcessExit += o;
+            AppDomain.CurrentDomain.ProcessExit += unloadHandler;
         }
 
         [PrePrepareMethod, SecurityCritical]
