@@ -195,11 +195,11 @@ namespace Kvaser.Kvadblib
         public static Status GetSignalValueInteger(SignalHnd sh, out int i, byte[] data, int dlc)
         {
             Status status;
-            ulong f;
+            ulong raw;
             // Set before the call so the out parameter is 0 whenever the status is not OK.
             i = 0;
-            if ((status = RetrieveSignalValueRaw(sh, out f, data)) == Status.OK)
-                i = (int)f;
+            if ((status = RetrieveSignalValueRaw(sh, out raw, data)) == Status.OK)
+                i = (int)raw;
             return status;
         }
         /// <summary>
@@ -209,19 +209,19 @@ namespace Kvaser.Kvadblib
         public static Status RetrieveSignalValueRaw(SignalHnd sh, out int i, byte[] data)
         {
             Status status;
-            ulong f;
+            ulong raw;
             i = 0;
-            if ((status = RetrieveSignalValueRaw(sh, out f, data)) == Status.OK)
-                i = (int)f;
+            if ((status = RetrieveSignalValueRaw(sh, out raw, data)) == Status.OK)
+                i = (int)raw;
             return status;
         }
         public static Status RetrieveSignalValuePhys(SignalHnd sh, out double f, byte[] data)
         {
             return (Status)kvadblibC.NativeMethods.kvaDbRetrieveSignalValuePhys(sh.handle, out f, data, data.Length);
         }
-        public static Status RetrieveSignalValueRaw(SignalHnd sh, out ulong f, byte[] data)
+        public static Status RetrieveSignalValueRaw(SignalHnd sh, out ulong raw, byte[] data)
         {
-            return (Status)kvadblibC.NativeMethods.kvaDbRetrieveSignalValueRaw(sh.handle, out f, data, data.Length);
+            return (Status)kvadblibC.NativeMethods.kvaDbRetrieveSignalValueRaw(sh.handle, out raw, data, data.Length);
         }
         public static Status StoreSignalValueRaw(SignalHnd sh, byte[] can_data, ulong value)
         {

@@ -41,7 +41,7 @@ namespace kvadblibC
         [DllImport("kvadblib")] internal static extern int kvaDbSetMsgDlc(void* mh, int dlc);
         [DllImport("kvadblib")] internal static extern int kvaDbSetMsgSendNode(void* mh, void* nh);
         [DllImport("kvadblib")] internal static extern int kvaDbRetrieveSignalValuePhys(void* sh, out double f, byte[] data, int dlc);
-        [DllImport("kvadblib")] internal static extern int kvaDbRetrieveSignalValueRaw(void* sh, out ulong f, byte[] data, int dlc);
+        [DllImport("kvadblib")] internal static extern int kvaDbRetrieveSignalValueRaw(void* sh, out ulong raw, byte[] data, int dlc);
         [DllImport("kvadblib")] internal static extern int kvaDbStoreSignalValueRaw(void* sh, byte[] data, int dlc, ulong value);
         [DllImport("kvadblib")] internal static extern int kvaDbSetSignalValueLimits(void* sh, double minval, double maxval);
         [DllImport("kvadblib")] internal static extern int kvaDbSetSignalValueScaling(void* sh, double factor, double offset);
