@@ -55,7 +55,7 @@ namespace Kvaser.Kvadblib
         }
 
         /// <summary>
-        /// Values 2 is skipped; the explicit numbers must match the native attribute type enum
+        /// Value 2 is skipped; the explicit numbers must match the native attribute type enum
         /// because the cast does not translate them.
         /// </summary>
         public enum AttributeType
